@@ -170,6 +170,8 @@ public class GameController : MonoBehaviour
     {
         Application.targetFrameRate = 60;
         Initialize();
+        imageTargetTableName = tableTarget.name;
+        imageTargetCylinderName = cylinderTarget.name;
         ManageModes();
         ManageSubPopupButtons();
         ManagePopupContent();
