@@ -104,14 +104,19 @@ public static class Host
 	static void Point(GameObject panel, POINTER_INFO.INPUT_EVENT evt) =>
 		panel.GetComponent<UIInteractivePanel>().OnInput(new POINTER_INFO { evt = evt, screenPosition = Input.mousePosition, camera = uiCamera });
 
+	static void Press(GameObject panel)
+	{
+		Input.mousePosition = uiCamera.WorldToScreenPoint(panel.transform.position);
+		Point(panel, POINTER_INFO.INPUT_EVENT.PRESS);
+		Engine.Frame();
+	}
+
 	/// <summary>
 	/// The pointer pressed on a UI panel and released there.
 	/// </summary>
 	public static void Tap(GameObject panel)
 	{
-		Input.mousePosition = uiCamera.WorldToScreenPoint(panel.transform.position);
-		Point(panel, POINTER_INFO.INPUT_EVENT.PRESS);
-		Engine.Frame();
+		Press(panel);
 		Point(panel, POINTER_INFO.INPUT_EVENT.TAP);
 	}
 
@@ -120,9 +125,7 @@ public static class Host
 	/// </summary>
 	public static void Drag(GameObject panel, float dx, float dy)
 	{
-		Input.mousePosition = uiCamera.WorldToScreenPoint(panel.transform.position);
-		Point(panel, POINTER_INFO.INPUT_EVENT.PRESS);
-		Engine.Frame();
+		Press(panel);
 		for (int step = 0; step < 10; step++)
 		{
 			Input.mousePosition += new Vector3(dx / 10, dy / 10);
