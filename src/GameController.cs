@@ -337,7 +337,7 @@ public class GameController : MonoBehaviour
         viewportsButton.SetActive(!isSubMenuOpen && currentViewPortTarget == viewPortTargets.freeplay);
         viewportsActive.SetActive(isSubMenuOpen && currentViewPortTarget == viewPortTargets.freeplay);
 
-        arMenu.SetActive(currentMode == mode.arMode);
+        arMenu.SetActive(currentMode == mode.arMode && (!arModelController || arModelController.ModelPlaced));
 
 
         if (currentMode != mode.arMode)

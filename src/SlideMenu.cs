@@ -199,10 +199,11 @@ private void InputDelegate(ref POINTER_INFO ptr)
 	
 	public void AdjustViewport()
 	{
-		// Pixels the panel has moved from closed become the screen fraction left to the cameras:
-		// 1024 wide, 256 out, no offset gives 0.75.
+		// Pixels the panel has moved from closed become the screen fraction (of the height for Top
+		// and Bottom) left to the cameras: 1024 wide, 256 out, no offset gives 0.75.
 		float distance = Vector3.Distance((Vector3)(Vector2)uiCamera.WorldToScreenPoint(transform.localPosition), (Vector3)originalPositionScreen);	
-		currentScreenWidth = (Screen.width-distance+viewportDistanceOffset)/Screen.width;
+		float screenSide = (menuType == MENU_TYPE.Top || menuType == MENU_TYPE.Bottom) ? Screen.height : Screen.width;
+		currentScreenWidth = (screenSide-distance+viewportDistanceOffset)/screenSide;
 		// Camera rects are rewritten only when the fraction changes.
 		if(currentScreenWidth!=oldScreenWidth)
 		{
@@ -220,11 +221,11 @@ private void InputDelegate(ref POINTER_INFO ptr)
 				break;
 				
 			 case MENU_TYPE.Top:
-				screenSize = new Rect(0, 1-currentScreenWidth, 1, currentScreenWidth);
+				screenSize = new Rect(0, 0, 1, currentScreenWidth);
 				break;
 				
 			 case MENU_TYPE.Bottom:
-				screenSize = new Rect(0, 0, 1, currentScreenWidth);
+				screenSize = new Rect(0, 1-currentScreenWidth, 1, currentScreenWidth);
 				break;
 			}
 			

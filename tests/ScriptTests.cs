@@ -35,6 +35,19 @@ public class ScriptTests
 		Assert.False(menu.menuOpen);
 		Assert.Equal(-960, subMenu.transform.position.x, 2);
 		Assert.Equal(new Rect(0, 0, 1, 1), Host.Find("freeplayCamera").GetComponent<Camera>().rect);
+
+		GameObject topMenu = new GameObject("topMenu");
+		topMenu.AddComponent<UIInteractivePanel>();
+		SlideMenu top = topMenu.AddComponent<SlideMenu>();
+		top.uiCamera = Host.Find("uiCamera").GetComponent<Camera>();
+		top.viewportAdjustCameras = new[] { new GameObject("view").AddComponent<Camera>() };
+		top.menuType = SlideMenu.MENU_TYPE.Top;
+		top.slideDistance = 270;
+		Engine.Frame();
+		top.OpenMenu();
+		Host.Wait(2);
+		Assert.Equal(0, top.viewportAdjustCameras[0].rect.y, 5);
+		Assert.Equal(0.75f, top.viewportAdjustCameras[0].rect.height, 5);
 	}
 
 	[Fact]
