@@ -669,7 +669,7 @@ public class GameController : MonoBehaviour
         ManageModelVisibility();
         ResetCameraInstant();
 
-        freeplayCamera.gameObject.SetActive(currentMode != mode.arMode);
+        freeplayCamera.SetActive(currentMode != mode.arMode);
         if(currentMode == mode.arMode) { arCamera.SetActive(true); } // camera off by default, ensures the first ARCore target enabled is the right camera
         arController.gameObject.SetActive(currentMode == mode.arMode); // will disable when not in use to save performance
 

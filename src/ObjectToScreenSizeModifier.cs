@@ -17,9 +17,9 @@ public class ObjectToScreenSizeModifier : MonoBehaviour {
 	void Start ()
 	{
 		// Orthographic size is half the view height, so size 5 with no bleed gives 10 units.
-		float resizeY = ((int)Mathf.RoundToInt((uiCamera.orthographicSize * 2+bleed.y)));
+		float resizeY = Mathf.RoundToInt(uiCamera.orthographicSize * 2+bleed.y);
 		// Width follows the screen aspect: 10 high on 1920x1080 gives 17.78, rounded to 18.
-		float resizeX = ((int)Mathf.RoundToInt(resizeY * Screen.width / Screen.height+bleed.x));
+		float resizeX = Mathf.RoundToInt(resizeY * Screen.width / Screen.height+bleed.x);
 		
 		if(objectToResize == ObjectToResize.transform)
 		{

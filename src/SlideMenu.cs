@@ -96,7 +96,7 @@ private void InputDelegate(ref POINTER_INFO ptr)
 	
 	private float ScreenScaleFloat(float size)
 	{
-		return (float)size*Mathf.Min((float)Screen.height/768, (float)Screen.width/1024);
+		return size*Mathf.Min((float)Screen.height/768, (float)Screen.width/1024);
 	}
 	
 	// Use this for initialization
@@ -167,7 +167,7 @@ private void InputDelegate(ref POINTER_INFO ptr)
 		transform.localPosition = (menuOpen) ? menuPositionOpenLocal : menuPositionClosedLocal;
 		
 		// VIEWPORT SIZING
-		originalPositionScreen = (Vector2)uiCamera.WorldToScreenPoint(originalPosition);
+		originalPositionScreen = uiCamera.WorldToScreenPoint(originalPosition);
 		// Fits the cameras once before the first LateUpdate.
 		CheckDragState();
 		AdjustViewport();
@@ -201,7 +201,7 @@ private void InputDelegate(ref POINTER_INFO ptr)
 	{
 		// Pixels the panel has moved from closed become the screen fraction (of the height for Top
 		// and Bottom) left to the cameras: 1024 wide, 256 out, no offset gives 0.75.
-		float distance = Vector3.Distance((Vector3)(Vector2)uiCamera.WorldToScreenPoint(transform.localPosition), (Vector3)originalPositionScreen);	
+		float distance = Vector3.Distance((Vector2)uiCamera.WorldToScreenPoint(transform.localPosition), originalPositionScreen);	
 		float screenSide = (menuType == MENU_TYPE.Top || menuType == MENU_TYPE.Bottom) ? Screen.height : Screen.width;
 		currentScreenWidth = (screenSide-distance+viewportDistanceOffset)/screenSide;
 		// Camera rects are rewritten only when the fraction changes.
