@@ -241,7 +241,7 @@ public class GameController : MonoBehaviour
         isViewPortSelected = true;
         currentViewPortTarget = view;
 
-        viewPortSelected = currentViewPortTarget == viewPortTargets.freeplay ? false : true;
+        viewPortSelected = currentViewPortTarget != viewPortTargets.freeplay;
 
         print("Is a view port selected ? " + viewPortSelected.ToString());
         
@@ -767,7 +767,7 @@ public class GameController : MonoBehaviour
             
             if (!dragEnabled)
             {
-                dragEnabled = Vector3.Distance(dragStartPosition, dragPosition) > rotateThreshold ? true : false;
+                dragEnabled = Vector3.Distance(dragStartPosition, dragPosition) > rotateThreshold;
             }
             
 
@@ -817,7 +817,7 @@ public class GameController : MonoBehaviour
         desiredRotation = Quaternion.Euler(0, xDeg, 0);
         currentRotation = desiredRotation;
 
-        tableTarget.transform.eulerAngles = new Vector3(0,0,0);
+        tableTarget.transform.eulerAngles = Vector3.zero;
     }
 
     public void ResetCamera()

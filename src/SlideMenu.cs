@@ -242,7 +242,7 @@ private void InputDelegate(ref POINTER_INFO ptr)
 	public bool CheckDragState()
 	{
 		// On Android, zero touches also ends the drag.
-		isBeingDragged = (GetComponent<UIInteractivePanel>().State == UIInteractivePanel.STATE.DRAGGING || isMultiTouchDragging) ? true : false;
+		isBeingDragged = GetComponent<UIInteractivePanel>().State == UIInteractivePanel.STATE.DRAGGING || isMultiTouchDragging;
 		// CHECK IF TOUCH HAS END
 		if(Application.platform == RuntimePlatform.Android && Input.touchCount==0)
 			isBeingDragged = false;
