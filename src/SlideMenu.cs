@@ -51,8 +51,8 @@ public class SlideMenu : MonoBehaviour
 	
 	// VIEWPORT ADJUST VARIABLES
 	private Vector2 originalPositionScreen;
-	private float currentScreenWidth;
-	private float oldScreenWidth;
+	private float currentViewportFraction;
+	private float oldViewportFraction;
 	
 	
 	
@@ -203,9 +203,9 @@ private void InputDelegate(ref POINTER_INFO ptr)
 		// and Bottom) left to the cameras: 1024 wide, 256 out, no offset gives 0.75.
 		float distance = Vector3.Distance((Vector2)uiCamera.WorldToScreenPoint(transform.localPosition), originalPositionScreen);	
 		float screenSide = (menuType == MENU_TYPE.Top || menuType == MENU_TYPE.Bottom) ? Screen.height : Screen.width;
-		currentScreenWidth = (screenSide-distance+viewportDistanceOffset)/screenSide;
+		currentViewportFraction = (screenSide-distance+viewportDistanceOffset)/screenSide;
 		// Camera rects are rewritten only when the fraction changes.
-		if(currentScreenWidth!=oldScreenWidth)
+		if(currentViewportFraction!=oldViewportFraction)
 		{
 			Rect screenSize = new Rect(0, 0, 1, 1);
 			switch(menuType)
@@ -213,19 +213,19 @@ private void InputDelegate(ref POINTER_INFO ptr)
 			 case MENU_TYPE.Left:
 				// Menu covers the left side, so cameras keep the right part; Top likewise keeps
 				// the lower part.
-				screenSize = new Rect(1-currentScreenWidth, 0, currentScreenWidth, 1);
+				screenSize = new Rect(1-currentViewportFraction, 0, currentViewportFraction, 1);
 				break;
 				
 			 case MENU_TYPE.Right:
-				screenSize = new Rect(0, 0, currentScreenWidth, 1);
+				screenSize = new Rect(0, 0, currentViewportFraction, 1);
 				break;
 				
 			 case MENU_TYPE.Top:
-				screenSize = new Rect(0, 0, 1, currentScreenWidth);
+				screenSize = new Rect(0, 0, 1, currentViewportFraction);
 				break;
 				
 			 case MENU_TYPE.Bottom:
-				screenSize = new Rect(0, 1-currentScreenWidth, 1, currentScreenWidth);
+				screenSize = new Rect(0, 1-currentViewportFraction, 1, currentViewportFraction);
 				break;
 			}
 			
@@ -235,7 +235,7 @@ private void InputDelegate(ref POINTER_INFO ptr)
 			}
 		}
 			
-		oldScreenWidth = currentScreenWidth;
+		oldViewportFraction = currentViewportFraction;
 	}
 		
 	// CONTROLLER DRAG START/STOP
