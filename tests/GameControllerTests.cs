@@ -6,7 +6,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// GameController's jobs in the example's scene, driven by the lines the example reads.
+/// What GameController does in the example's scene, driven by the lines the example reads.
 /// </summary>
 public class GameControllerTests
 {
